@@ -1103,7 +1103,7 @@ public class Edit : MonoBehaviour, InputGesture
             {
                 subcmd = int.Parse(tmp[1]);
             }
-            if (rail_command[cmd].type == RailCommand.enumRailCommandType.RCT_CONNECT_STRAIGHT)
+            if (rail_command[cmd].type == RailCommand.enumRailCommandType.RCT_ELEVATOR)
             {
                 rail_command[cmd].param2[0] = bezier_f.magnitude;
             }
@@ -1483,7 +1483,7 @@ public class Edit : MonoBehaviour, InputGesture
             {
                 subcmd = int.Parse(tmp[1]);
             }
-            if (rail_command[cmd].type == RailCommand.enumRailCommandType.RCT_CONNECT_STRAIGHT)
+            if (rail_command[cmd].type == RailCommand.enumRailCommandType.RCT_ELEVATOR)
             {
                 rail_command[cmd].param2[0] = addPoint.bezier_f.magnitude;
             }
@@ -2222,6 +2222,11 @@ public class Edit : MonoBehaviour, InputGesture
     }
     private void course_saveas_slot(int slot)
     {
+        if (slot < 0)
+        {
+            return;
+        }
+
         if( ! _save(slot) )
         {
             return;

@@ -19,6 +19,8 @@ public class CanvasScript : MonoBehaviour {
 	public void dbgprint_init() {
 		_fps = search("Text_FPS").GetComponent<Text>();
 		_fps.text = string.Empty;
+		_spd = search("Text_Speed").GetComponent<Text>();
+		_max = search("Text_Max").GetComponent<Text>();
 
 		frameCount = 0;
 		prevTime = 0.0f;
