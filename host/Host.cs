@@ -289,7 +289,7 @@ public static class Host {
 		for (int i = 0; i < rails.Count; i++) {
 			sb.AppendLine("rail " + i + ": " + string.Join(" ", rails[i].Select(v => point(v.point, cam))));
 		}
-		foreach (string name in new[] { "Course", "CourseEditing" }) {
+		foreach (string name in new[] { "BG", "Course", "CourseEditing" }) {
 			GameObject parent = GameObject.Find(name);
 			if (parent) sb.AppendLine(name + ": " + parent.transform.childCount + " objects");
 		}
@@ -305,7 +305,7 @@ public static class Host {
 			point(cam.transform.position, cam), -Math.Asin(Mathf.Clamp(f.y, -1, 1)) * Mathf.Rad2Deg, Math.Atan2(f.x, f.z) * Mathf.Rad2Deg));
 		GoogleMobileAds.Api.BannerView banner = GoogleMobileAds.Api.BannerView.Shown;
 		sb.AppendLine("banner: " + (banner == null ? "none" : banner.Request.Extras.ContainsKey("npa") ? "shown (npa)" : "shown"));
-		foreach (GameObject g in Player.Objects().Reverse().Where(o => o.activeInHierarchy)) {
+		foreach (GameObject g in Player.Objects().Where(o => o.activeInHierarchy)) {
 			if (g.GetComponent<Button>() != null) sb.AppendLine("button " + g.name + (g.GetComponent<Button>().interactable ? "" : " (not interactable)"));
 			if (g.GetComponent<Toggle>() != null) sb.AppendLine("toggle " + g.name + (g.GetComponent<Toggle>().isOn ? " on" : " off"));
 			if (g.GetComponent<Text>() != null) sb.AppendLine("text " + path_of(g).Split('/').Last(x => !x.StartsWith("Text")) + "/" + g.name + ": " + g.GetComponent<Text>().text);

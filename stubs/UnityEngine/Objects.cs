@@ -233,6 +233,7 @@ namespace UnityEngine
 		}
 
 		public static void Frame() {
+			destroy_pending();
 			List<Action> requests = scene_requests.ToList();
 			scene_requests.Clear();
 			foreach (Action a in requests) a();
@@ -253,7 +254,10 @@ namespace UnityEngine
 			}
 			Time.advance();
 			Input.end_frame();
+			destroy_pending();
+		}
 
+		static void destroy_pending() {
 			List<Object> doomed = destroy_list.ToList();
 			destroy_list.Clear();
 			foreach (Object o in doomed) destroy_now(o);
