@@ -35,7 +35,9 @@ public class RailCommand {
     public float[] param2;
 
     public RailCommand Clone() {
-        return this.MemberwiseClone() as RailCommand;
+        RailCommand domain = this.MemberwiseClone() as RailCommand;
+        domain.param1 = (float[])param1.Clone();    // 向きを戻せるように配列も複製
+        return domain;
     }
 
     public static RailCommand CreateElevator(Vector3 pos, float deg, float mag) {
