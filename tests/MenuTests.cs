@@ -95,7 +95,7 @@ public class MenuTests : Play {
 		Boot();
 		Run("click Button_Menu");
 		Assert.False(Find<Button>("Button_Reward").interactable);
-		Run("click Button_Reward");
+		Assert.StartsWith("no active, interactable button", Host.Run("click Button_Reward"));
 		Assert.DoesNotContain("Dialog", Player.SceneNames());
 		Run("bg", "frames 1");
 

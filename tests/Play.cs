@@ -25,7 +25,10 @@ public abstract class Play : IDisposable {
 
 	protected string Run(params string[] commands) {
 		string last = null;
-		foreach (string c in commands) last = Host.Run(c);
+		foreach (string c in commands) {
+			last = Host.Run(c);
+			Assert.True(c == "show" || last == null, c + ": " + last);
+		}
 		return last;
 	}
 
