@@ -294,8 +294,10 @@ public static class Host {
 			if (parent) sb.AppendLine(name + ": " + parent.transform.childCount + " objects");
 		}
 		GameObject editing = GameObject.Find("CourseEditing");
-		foreach (Transform t in editing ? editing.transform : new Transform()) {
-			if (t.name.StartsWith("add_")) sb.AppendLine("  " + t.name + " " + point(t.position, cam));
+		if (editing) {
+			foreach (Transform t in editing.transform) {
+				if (t.name.StartsWith("add_")) sb.AppendLine("  " + t.name + " " + point(t.position, cam));
+			}
 		}
 		foreach (Transform t in GameObject.Find("Balls").transform) {
 			sb.AppendLine("marble " + point(t.position, cam));

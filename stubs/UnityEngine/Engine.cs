@@ -190,8 +190,7 @@ namespace UnityEngine
 		public AudioClip clip;
 		public bool loop;
 		public float volume = 1, pitch = 1;
-		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = true; }
+		public void Play() { }
 	}
 
 	public static class AudioListener
