@@ -46,7 +46,10 @@ public class EditTests : Play {
 		Run("click Button_add_menu", "click Button_Line");
 		Vector3 p = Marks("add_point")[0];
 		Assert.Equal(new Vector3(-0.43f, 9.75f, -3), p);
-		Run("drag " + At(p) + " " + At(p + new Vector3(0, -1, 0)), "slider Bank/Slider 120", "click Button_Decide");
+		Run("drag " + At(p) + " " + At(p + new Vector3(0, -1, 0)), "slider Bank/Slider 120");
+		// the elevator's exit handle, dragged to 2 from the exit, keeps its length in the elevator command
+		Run("drag " + At(Marks("add_handle")[1]) + " " + At(new Vector3(2.57f, 9.75f, -3)), "click Button_Decide");
+		Assert.Equal(1.55f, Rails()[0][0].bezier_f.magnitude, 2);
 		Assert.Equal(2, Rails()[0].Count);
 		Assert.Equal(new Vector3(-0.43f, 8.75f, -3), Last());
 		Assert.Equal(30, Rails()[0].Last().degree);
