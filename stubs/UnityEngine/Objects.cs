@@ -82,8 +82,8 @@ namespace UnityEngine
 			if (before == activeInHierarchy || !Player.is_live(this)) return;
 			foreach (GameObject g in all_objects().Where(o => o.activeInHierarchy == value)) {
 				foreach (MonoBehaviour b in g.components.OfType<MonoBehaviour>().ToList()) {
-					if (value && !b.awoken) { b.awoken = true; Player.send(b, "Awake"); }
-					if (b.enabled) Player.send(b, value ? "OnEnable" : "OnDisable");
+					if (value && !b.awoken) Player.awake(b);
+					else if (b.enabled) Player.send(b, value ? "OnEnable" : "OnDisable");
 				}
 			}
 		}
