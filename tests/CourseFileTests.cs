@@ -74,6 +74,31 @@ public class CourseFileTests : Play {
 	}
 
 	[Fact]
+	public void yes_with_a_slot_saves_there_then_new_starts_over_and_load_asks_where_from() {
+		EditWithOneLine();
+		Run("click Button_Menu", "click Button_SaveAs", "toggle ToggleSlot2 on", "click Button_OK", "click Button_OK");
+		Run("click Button_add_menu", "click Button_Line", "click Button_Decide", "click Button_Menu", "click Button_New", "click Button_Yes");
+		Assert.Equal(1, Points());
+		Assert.Equal(2, CourceData.load(1).getVertexList()[0].Count);
+
+		Run("click Button_Menu", "click Button_Load", "toggle ToggleSlot2 on", "click Button_OK");
+		Run("click Button_add_menu", "click Button_Line", "click Button_Decide", "click Button_Menu", "click Button_Load", "click Button_Yes");
+		Assert.Equal("Load from", Text("Text"));
+		Assert.Equal(3, CourceData.load(1).getVertexList()[0].Count);
+	}
+
+	[Fact]
+	public void load_yes_on_a_never_saved_course_asks_a_slot_and_a_name_then_loads_the_chosen_slot() {
+		EditWithOneLine();
+		Run("click Button_Menu", "click Button_Load", "click Button_Yes", "toggle ToggleSlot3 on", "click Button_OK", "type b", "click Button_OK");
+		Assert.Equal("Load from", Text("Text"));
+		Assert.Equal("b", SaveData.course_name_get(2));
+		Run("toggle ToggleSlot4 on", "click Button_OK");
+		Assert.Equal(1, Points());
+		Assert.Single(CourceData.load(2).getVertexList()[0]);
+	}
+
+	[Fact]
 	public void exit_saves_when_asked_and_main_then_plays_the_saved_course() {
 		EditWithOneLine();
 		Run("click Button_Menu", "click Button_SaveAs", "click Button_OK", "click Button_OK");

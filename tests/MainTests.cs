@@ -131,6 +131,13 @@ public class MainTests : Play {
 	}
 
 	[Fact]
+	public void back_key_and_tap_under_the_load_dialog_leave_it_open() {
+		Boot();
+		Run("click Button_Menu", "click Button_Load", "key escape", "tap 600 300");
+		Assert.Contains("DialogSave", Player.SceneNames());
+	}
+
+	[Fact]
 	public void constract_builds_elevator_splitter_enter_and_camera_lines() {
 		Boot();
 		string file = Path.Combine(AppContext.BaseDirectory, "Resources", "test_split.txt");

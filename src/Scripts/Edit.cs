@@ -2039,6 +2039,8 @@ public class Edit : MonoBehaviour, InputGesture
         {
             return;
         }
+
+        edit_init();
     }
     private void course_new_saveas(int slot)
     {
@@ -2083,6 +2085,8 @@ public class Edit : MonoBehaviour, InputGesture
         {
             return;
         }
+
+        course_load_select();
     }
     public void course_load_save_slot(int slot)
     {

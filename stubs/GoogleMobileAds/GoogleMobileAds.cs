@@ -2,6 +2,7 @@
 // itself; only a test's own call (LoadForTest) makes the rewarded ad loaded, and rewarding or not.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace GoogleMobileAds.Api
@@ -22,6 +23,8 @@ namespace GoogleMobileAds.Api
 			public Builder AddExtra(string key, string value) { request.Extras[key] = value; return this; }
 			public AdRequest Build() { return request; }
 		}
+
+		public override string ToString() { return string.Join(" ", Extras.Select(e => e.Key + "=" + e.Value)); }
 	}
 
 	public class AdSize
@@ -38,7 +41,7 @@ namespace GoogleMobileAds.Api
 		public AdRequest Request;
 
 		public BannerView(string adUnitId, AdSize size, AdPosition position) { }
-		public void LoadAd(AdRequest request) { Request = request; Shown = this; }
+		public void LoadAd(AdRequest request) { Debug.Log("BannerView.LoadAd " + request); Request = request; Shown = this; }
 		public void Destroy() { if (Shown == this) Shown = null; }
 	}
 
@@ -58,7 +61,7 @@ namespace GoogleMobileAds.Api
 		public event EventHandler<Reward> OnAdRewarded;
 
 		public bool IsLoaded() { return loaded; }
-		public void LoadAd(AdRequest request, string adUnitId) { Request = request; }
+		public void LoadAd(AdRequest request, string adUnitId) { Debug.Log("RewardBasedVideoAd.LoadAd " + request); Request = request; }
 
 		/// <summary>A test's own call: the requested ad has loaded; showing it rewards or not.</summary>
 		public void LoadForTest(bool rewards) {

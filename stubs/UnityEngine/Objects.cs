@@ -409,7 +409,7 @@ namespace UnityEngine.SceneManagement
 
 		public static void UnloadSceneAsync(string name) {
 			Player.scene_requests.Add(() => {
-				Scene s = Player.scenes.LastOrDefault(x => x.name == name);
+				Scene s = Player.scenes.FirstOrDefault(x => x.name == name);
 				if (s != null) Player.unload(s);
 			});
 		}

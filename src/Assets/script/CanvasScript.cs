@@ -23,7 +23,7 @@ public class CanvasScript : MonoBehaviour {
 		_max = search("Text_Max").GetComponent<Text>();
 
 		frameCount = 0;
-		prevTime = 0.0f;
+		prevTime = Time.realtimeSinceStartup;
 
 		if (!SaveData.savedata_check_fps) {
 			_spd = null;

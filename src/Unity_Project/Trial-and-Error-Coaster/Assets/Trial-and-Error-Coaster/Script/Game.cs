@@ -99,6 +99,7 @@ public class Game : MonoBehaviour, InputGesture {
 				if (Time.timeScale == 0) {
 					// ポーズ中の場合はポーズ解除
 					GameObject obj = GameObject.Find("Canvas_Menu");
+					if (obj == null) return;
 					CanvasMenu ui = obj.GetComponent<CanvasMenu>();
 					ui.Close();
 				} else {
@@ -179,6 +180,7 @@ public class Game : MonoBehaviour, InputGesture {
         if (Time.timeScale == 0) {
             // ポーズ中の場合はポーズ解除
             GameObject obj = GameObject.Find("Canvas_Menu");
+            if (obj == null) return;
             CanvasMenu ui = obj.GetComponent<CanvasMenu>();
             ui.Close();
             return;
