@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -207,15 +208,15 @@ public class Constract : MonoBehaviour {
             {
                 string[] cell = line[line_curr].Split('\t');
                 Vector3 pos = RailVertex.cell_to_vec(cell, 1);
-                float deg = float.Parse(cell[4]);
-                float enter_len = float.Parse(cell[5]);
+                float deg = float.Parse(cell[4], CultureInfo.InvariantCulture);
+                float enter_len = float.Parse(cell[5], CultureInfo.InvariantCulture);
                 RailCommand cmd = RailCommand.CreateElevator(pos, deg, enter_len);
                 temp_rail_command.Add(cmd);
 			}
 			else if (line[line_curr].StartsWith("ELEVATOR_ENTER"))
 			{
                 string[] cell = line[line_curr].Split('\t');
-                float offset = float.Parse(cell[1]);
+                float offset = float.Parse(cell[1], CultureInfo.InvariantCulture);
                 if (rail_vertex != null && rail_vertex.Count > 0)
                 {
 					rail_vertex = temp_rail_vertex_list[temp_rail_vertex_list.Count - 1];
@@ -232,8 +233,8 @@ public class Constract : MonoBehaviour {
 			else if (line[line_curr].StartsWith("SWITCH2"))
             {
                 string[] cell = line[line_curr].Split('\t');
-                float rad1 = float.Parse(cell[1]);
-                float rad2 = float.Parse(cell[2]);
+                float rad1 = float.Parse(cell[1], CultureInfo.InvariantCulture);
+                float rad2 = float.Parse(cell[2], CultureInfo.InvariantCulture);
                 RailCommand cmd = RailCommand.CreateSplitter(rad1, rad2);
                 temp_rail_command.Add(cmd);
 

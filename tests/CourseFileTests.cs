@@ -114,6 +114,15 @@ public class CourseFileTests : Play {
 	}
 
 	[Fact]
+	public void a_slot_that_cannot_be_written_keeps_the_editor_and_its_changes() {
+		EditWithOneLine();
+		Directory.CreateDirectory(Path.Combine(data, "slot1.xml"));
+		Run("click Button_Menu", "click Button_Exit", "click Button_Yes", "toggle ToggleSlot2 on", "click Button_OK", "click Button_OK");
+		Assert.Equal(new[] { "Edit" }, Player.SceneNames());
+		Assert.Equal(2, Points());
+	}
+
+	[Fact]
 	public void load_replaces_the_course_and_a_slot_without_a_file_starts_a_new_one() {
 		EditWithOneLine();
 		Run("click Button_Menu", "click Button_SaveAs", "toggle ToggleSlot2 on", "click Button_OK", "click Button_OK");

@@ -166,6 +166,14 @@ public class EditTests : Play {
 	}
 
 	[Fact]
+	public void a_new_course_enters_camera_mode_at_its_one_camera_after_the_second_was_chosen() {
+		Edit();
+		Run("toggle ToggleModeCamera on", "click Button_cam_add", "toggle ToggleModeAdd on", "click Button_Menu", "click Button_New", "toggle ToggleModeCamera on");
+		Assert.True(Find<UnityEngine.UI.Toggle>("Toggle_Cam_1").isOn);
+		Assert.False(Active("Toggle_Cam_2"));
+	}
+
+	[Fact]
 	public void views_look_along_each_axis_and_a_drag_pans() {
 		Edit();
 		Vector3 target = Last();

@@ -8,10 +8,12 @@ using Xunit;
 public class MainTests : Play {
 	[Fact]
 	public void start_builds_map4_and_releases_the_marbles_from_the_elevator() {
+		Comma();
 		Boot();
 		var rails = Find<Constract>("Script").DrawEditingSphereList();
 		Assert.Single(rails);
 		Assert.Equal(new Vector3(0.43f, 9.75f, 0), rails[0][0].point);
+		Assert.Equal(new Vector3(8.43f, 7.25f, -2), rails[0][2].point);
 		Assert.Equal(RailVertex.enumRailVertexType.RVT_ENTERTOELEVATOR, rails[0].Last().type);
 		Assert.True(GameObject.Find("Course").transform.childCount > 100);
 		Assert.Equal(3, Marbles().Length);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -17,11 +18,20 @@ public abstract class Play : IDisposable {
 	}
 
 	public void Dispose() {
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		Assert.Empty(Player.Exceptions);
 		Directory.Delete(data, true);
 	}
 
 	protected void Boot() { Host.Boot(); }
+
+	// a phone whose locale writes 0,5 for 0.5
+	protected static void Comma() {
+		var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		CultureInfo.CurrentCulture = comma;
+	}
 
 	protected string Run(params string[] commands) {
 		string last = null;

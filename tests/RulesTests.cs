@@ -7,6 +7,7 @@ using Xunit;
 public class RulesTests : Play {
 	[Fact]
 	public void course_saved_to_a_slot_loads_back_the_same() {
+		Comma();
 		var commands = new List<RailCommand> { RailCommand.CreateElevator(new Vector3(5, 0, -3), 180, 0.5f), RailCommand.CreateSplitter(0.2f, 0.3f) };
 		var vertices = new List<List<RailVertex>> { new List<RailVertex> { new RailVertex(new Vector3(1, -0.5f, 0), new Vector3(0.25f, 0, 0)) }, new List<RailVertex>() };
 		vertices[0][0].degree = 30;

@@ -155,6 +155,7 @@ public class Edit : MonoBehaviour, InputGesture
         rail_vertex_list = new List<List<RailVertex>>();
         rail_cam = new List<RailCamera>();
         rail_cam.Add(new RailCamera());
+        rail_cam_current = 0;
         current_save_slot = -1;
         course_edit_flag = false;
 
@@ -1743,6 +1744,7 @@ public class Edit : MonoBehaviour, InputGesture
 
     private void ball_reborn(GameObject obj)
     {
+        obj.GetComponent<Rigidbody>().velocity = Vector3.zero;
         ball_elevator_pos = rail_const.elevator_ball_point();
         ball_init_pos = rail_const.ball_restart_point();
         camera_param = rail_const.get_camera_list();
@@ -1947,6 +1949,7 @@ public class Edit : MonoBehaviour, InputGesture
 
         intent.Dispose();
         activity.Dispose();
+        unityPlayer.Dispose();
     }
 
     #region アラートダイアログ Question
@@ -2004,7 +2007,7 @@ public class Edit : MonoBehaviour, InputGesture
             SaveData.savedata_current_course = slot;
             course_edit_flag = false;
         }
-        return true;
+        return result;
     }
 
     private bool save_isneed()
@@ -2133,6 +2136,7 @@ public class Edit : MonoBehaviour, InputGesture
         rail_command = course.getCommanList();
         rail_vertex_list = course.getVertexList();
         rail_cam = course.rail_cam_list;
+        rail_cam_current = 0;
 
         current_save_slot = slot;
         course_edit_flag = false;
@@ -2164,6 +2168,9 @@ public class Edit : MonoBehaviour, InputGesture
         AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
         AndroidJavaClass serviceClass = new AndroidJavaClass("jp.gr.java_conf.altador.mor_android_plugin.Consent");
         serviceClass.CallStatic("course_import", activity, "Script", "import_callback", dir, CanvasDialogSave.EXPORT_SLOT);
+        serviceClass.Dispose();
+        activity.Dispose();
+        unityPlayer.Dispose();
     }
 
     private void import_callback(string param)
@@ -2179,6 +2186,7 @@ public class Edit : MonoBehaviour, InputGesture
         rail_command = course.getCommanList();
         rail_vertex_list = course.getVertexList();
         rail_cam = course.rail_cam_list;
+        rail_cam_current = 0;
 
         current_save_slot = slot;
         course_edit_flag = false;

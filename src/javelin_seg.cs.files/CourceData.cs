@@ -42,7 +42,14 @@ public class CourceData
         }
         data.rail_cam_list = cam_list;
 
-        CourceData.Seialize(name, data);
+        try
+        {
+            CourceData.Seialize(name, data);
+        }
+        catch (System.Exception)
+        {
+            return false;
+        }
         return true;
     }
 

@@ -314,7 +314,8 @@ namespace UnityEngine
 			if (o.destroyed) return;
 			GameObject g = o as GameObject;
 			if (g == null) {
-				Component c = (Component)o;
+				Component c = o as Component;
+				if (c == null) { o.destroyed = true; return; }
 				if (c.awoken && c is Behaviour && ((Behaviour)c).enabled && c.gameObject.activeInHierarchy) send(c, "OnDisable");
 				if (c.awoken) send(c, "OnDestroy");
 				c.gameObject.components.Remove(c);

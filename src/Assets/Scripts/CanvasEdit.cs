@@ -40,15 +40,21 @@ public class CanvasEdit : MonoBehaviour
 
 		toggle_em_add = search("ToggleModeAdd").GetComponent<Toggle>();
 		toggle_em_add.onValueChanged.AddListener((value) => {
-			script_edit.editmode_click(Edit.enumEditMode.EM_ADD);
+			if (value) {
+				script_edit.editmode_click(Edit.enumEditMode.EM_ADD);
+			}
 		});
 		toggle_em_edit = search("ToggleModeEdit").GetComponent<Toggle>();
 		toggle_em_edit.onValueChanged.AddListener((value) => {
-			script_edit.editmode_click(Edit.enumEditMode.EM_EDIT);
+			if (value) {
+				script_edit.editmode_click(Edit.enumEditMode.EM_EDIT);
+			}
 		});
 		toggle_em_camera = search("ToggleModeCamera").GetComponent<Toggle>();
 		toggle_em_camera.onValueChanged.AddListener((value) => {
-			script_edit.editmode_click(Edit.enumEditMode.EM_CAMERA);
+			if (value) {
+				script_edit.editmode_click(Edit.enumEditMode.EM_CAMERA);
+			}
 		});
 		search("Button_cam_add").GetComponent<Button>().onClick.AddListener(() => {
 			script_edit.editcam_add();
@@ -91,15 +97,21 @@ public class CanvasEdit : MonoBehaviour
 
 		toggle_cammove_height = search("Toggle_Cam_move_height").GetComponent<Toggle>();
 		toggle_cammove_height.onValueChanged.AddListener((value) => {
-			script_edit.editcam_movetype_click(Edit.enumCamMoveType.CMT_HEIGHT);
+			if (value) {
+				script_edit.editcam_movetype_click(Edit.enumCamMoveType.CMT_HEIGHT);
+			}
 		});
 		toggle_cammove_forward = search("Toggle_Cam_move_forward").GetComponent<Toggle>();
 		toggle_cammove_forward.onValueChanged.AddListener((value) => {
-			script_edit.editcam_movetype_click(Edit.enumCamMoveType.CMT_FORWARD);
+			if (value) {
+				script_edit.editcam_movetype_click(Edit.enumCamMoveType.CMT_FORWARD);
+			}
 		});
 		toggle_cammove_rotate = search("Toggle_Cam_move_rotate").GetComponent<Toggle>();
 		toggle_cammove_rotate.onValueChanged.AddListener((value) => {
-			script_edit.editcam_movetype_click(Edit.enumCamMoveType.CMT_ROTATE);
+			if (value) {
+				script_edit.editcam_movetype_click(Edit.enumCamMoveType.CMT_ROTATE);
+			}
 		});
 	}
 

@@ -43,6 +43,7 @@ public class Capture : MonoBehaviour {
 			filePath += ".jpg";
 			File.WriteAllBytes (filePath, texture.EncodeToJPG ());
 		}
+		Destroy(texture);
 	}
 
 	public void Take(Camera targetCamera, string filePath, bool alpha, Format format = Format.PNG) {
@@ -54,8 +55,8 @@ public class Capture : MonoBehaviour {
 		int width  = Mathf.CeilToInt(viewportUpperRight.x - viewportLowerLeft.x);
 		//Rectの高さ
 		int height = Mathf.CeilToInt(viewportUpperRight.y - viewportLowerLeft.y);
-		//Textureは画面左上を(0, 0)としているので
-		int y = Screen.height - Mathf.FloorToInt(viewportLowerLeft.y + height);
+		//ReadPixelsも画面左下を(0, 0)としているので
+		int y = Mathf.FloorToInt(viewportLowerLeft.y);
 
 		TextureFormat fmt = (alpha) ? TextureFormat.RGBA32 : TextureFormat.RGB24;
 
@@ -90,5 +91,6 @@ public class Capture : MonoBehaviour {
 			filePath += ".jpg";
 			File.WriteAllBytes(filePath, texture.EncodeToJPG());
 		}
+		Destroy(texture);
 	}
 }

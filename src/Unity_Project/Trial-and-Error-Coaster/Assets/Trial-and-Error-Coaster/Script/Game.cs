@@ -131,6 +131,7 @@ public class Game : MonoBehaviour, InputGesture {
 		// 開放
 		intent.Dispose();
 		obj_Activity.Dispose();
+		cls_UnityPlayer.Dispose();
 	}
 
 	public void Restart() {
@@ -253,6 +254,7 @@ public class Game : MonoBehaviour, InputGesture {
 	}
 
 	void ball_reborn(GameObject obj) {
+		obj.GetComponent<Rigidbody>().velocity = Vector3.zero;
 		ball_elevator_pos = rail_const.elevator_ball_point();
 		ball_init_pos = rail_const.ball_restart_point();
 		camera_param = rail_const.get_camera_list();
@@ -445,6 +447,9 @@ public class Game : MonoBehaviour, InputGesture {
 		AndroidJavaObject obj_Activity = cls_UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 		AndroidJavaClass cls_Some = new AndroidJavaClass("jp.gr.java_conf.altador.mor_android_plugin.Consent");
 		cls_Some.CallStatic("course_import", obj_Activity, "Script", "import_callback", dir, CanvasDialogSave.EXPORT_SLOT);
+		cls_Some.Dispose();
+		obj_Activity.Dispose();
+		cls_UnityPlayer.Dispose();
 	}
 
 	private void import_callback(string param) {

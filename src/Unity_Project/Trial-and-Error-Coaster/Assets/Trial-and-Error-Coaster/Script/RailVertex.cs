@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 public class RailVertex {
     public enum enumRailVertexType {
@@ -49,7 +50,7 @@ public class RailVertex {
 
 		vector_to_cell(buf, 10, this.up);
 
-		buf[13] = this.degree.ToString();
+		buf[13] = this.degree.ToString(CultureInfo.InvariantCulture);
 
 		return string.Join(",", buf);
 	}
@@ -69,7 +70,7 @@ public class RailVertex {
 
 		vertex.up = cell_to_vec(buf, 10);
 
-		vertex.degree = float.Parse(buf[13]);
+		vertex.degree = float.Parse(buf[13], CultureInfo.InvariantCulture);
 
 		vertex.bankUpdate();
 		return vertex;
@@ -88,6 +89,7 @@ public class RailVertex {
 		c_posz.y = 0.0f;
 		Quaternion q = Quaternion.AngleAxis(90.0f + this.degree, c_posz);
 		this.bank = q * up * Constract.RAIL_WIDTH;
+		prev_bank = this.bank;
 	}
 
 	public void roundBezier() {
@@ -117,7 +119,7 @@ public class RailVertex {
 
 		vertex.up = cell_to_vec(buf, 9);
 
-		vertex.degree = float.Parse( buf[12] );
+		vertex.degree = float.Parse( buf[12], CultureInfo.InvariantCulture );
 
 		Vector3 c_posz = vertex.bezier_f;
 		if (c_posz.x == 0 && c_posz.z == 0) {
@@ -138,7 +140,7 @@ public class RailVertex {
 		for (int i = 0; i < 3; i++)
 		{
 			string tmp = cell[s + i].Trim();
-			val[i] = float.Parse(tmp);
+			val[i] = float.Parse(tmp, CultureInfo.InvariantCulture);
 		}
 		return new Vector3(val[0], val[1], val[2]);
 	}
@@ -158,8 +160,8 @@ public class RailVertex {
 	private void vector_to_cell(string[] cell, int cellidx, Vector3 v)
 	{
 		roundVector(ref v);
-		cell[cellidx] = v.x.ToString();
-		cell[cellidx + 1] = v.y.ToString();
-		cell[cellidx + 2] = v.z.ToString();
+		cell[cellidx] = v.x.ToString(CultureInfo.InvariantCulture);
+		cell[cellidx + 1] = v.y.ToString(CultureInfo.InvariantCulture);
+		cell[cellidx + 2] = v.z.ToString(CultureInfo.InvariantCulture);
 	}
 }
