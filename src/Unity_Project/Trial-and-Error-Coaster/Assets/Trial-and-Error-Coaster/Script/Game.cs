@@ -445,9 +445,9 @@ public class Game : MonoBehaviour, InputGesture {
 		string dir = Application.persistentDataPath + "/";
 		AndroidJavaClass cls_UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		AndroidJavaObject obj_Activity = cls_UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-		AndroidJavaClass cls_Some = new AndroidJavaClass("jp.gr.java_conf.altador.mor_android_plugin.Consent");
-		cls_Some.CallStatic("course_import", obj_Activity, "Script", "import_callback", dir, CanvasDialogSave.EXPORT_SLOT);
-		cls_Some.Dispose();
+		AndroidJavaClass cls_Consent = new AndroidJavaClass("jp.gr.java_conf.altador.mor_android_plugin.Consent");
+		cls_Consent.CallStatic("course_import", obj_Activity, "Script", "import_callback", dir, CanvasDialogSave.EXPORT_SLOT);
+		cls_Consent.Dispose();
 		obj_Activity.Dispose();
 		cls_UnityPlayer.Dispose();
 	}
