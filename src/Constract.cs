@@ -480,7 +480,7 @@ public class Constract : MonoBehaviour {
             mesh.RecalculateNormals();
 
             // GameObject生成
-            GameObject newObject = Instantiate(prefab_mesh_rail, Vector3.zero, new Quaternion(), parent) as GameObject;
+            GameObject newObject = Instantiate(prefab_mesh_rail, Vector3.zero, new Quaternion(), parent);
             MeshFilter meshFilter = newObject.AddComponent<MeshFilter>();
             MeshRenderer meshRenderer = newObject.AddComponent<MeshRenderer>();
             meshFilter.mesh = mesh;
@@ -510,7 +510,7 @@ public class Constract : MonoBehaviour {
             mesh.RecalculateNormals();
 
             // GameObject生成
-            GameObject newObject = Instantiate(prefab_mesh_rail, Vector3.zero, new Quaternion(), parent) as GameObject;
+            GameObject newObject = Instantiate(prefab_mesh_rail, Vector3.zero, new Quaternion(), parent);
             MeshFilter meshFilter = newObject.AddComponent<MeshFilter>();
             MeshRenderer meshRenderer = newObject.AddComponent<MeshRenderer>();
             meshFilter.mesh = mesh;
@@ -552,7 +552,7 @@ public class Constract : MonoBehaviour {
 
     // ハンドルをつなぐ線
     private void DrawHandleLine(Vector3 start, Vector3 end){
-        GameObject line_objl = Instantiate(prefab_handleline, Vector3.zero , Quaternion.identity, course_editing_parent ) as GameObject;
+        GameObject line_objl = Instantiate(prefab_handleline, Vector3.zero , Quaternion.identity, course_editing_parent );
         LineRenderer line = line_objl.GetComponent<LineRenderer>();
         line.positionCount = 2;
         line.SetPosition(0, start);
@@ -568,7 +568,7 @@ public class Constract : MonoBehaviour {
         List<Vector3> arrow = new List<Vector3>();
         arrow.Add(last.point);
         arrow.Add(last.point + last.bezier_f.normalized * 1f);
-        GameObject line_objl = Instantiate(prefab_dbgline, Vector3.zero, Quaternion.identity, course_editing_parent ) as GameObject;
+        GameObject line_objl = Instantiate(prefab_dbgline, Vector3.zero, Quaternion.identity, course_editing_parent );
         LineRenderer line = line_objl.GetComponent<LineRenderer>();
         line.positionCount = arrow.Count;
         line.SetPositions(arrow.ToArray());
@@ -962,7 +962,7 @@ public class Constract : MonoBehaviour {
         Vector3 pos = cmd.point;
         Quaternion rotate = Quaternion.AngleAxis(cmd.param1[0], Vector3.up);
 
-        GameObject elevator_obj = Instantiate(prefab_elevator, pos, rotate, course_parent) as GameObject;
+        GameObject elevator_obj = Instantiate(prefab_elevator, pos, rotate, course_parent);
         elevator_list.Add(elevator_obj);
 
         Vector3 offset = new Vector3(0.43f, 9.5f, 0f);
@@ -1183,7 +1183,7 @@ public class Constract : MonoBehaviour {
         parts.transform.localScale = line_scale;
         Quaternion ver = new Quaternion();
         ver.SetLookRotation(n2 - n1);
-        GameObject LineObj = Instantiate(parts, center_pos, ver, parent) as GameObject;
+        Instantiate(parts, center_pos, ver, parent);
     }
 
     // --point util

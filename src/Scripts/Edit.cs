@@ -292,7 +292,7 @@ public class Edit : MonoBehaviour, InputGesture
     private void editmode_button(enumEditMode mode)
     {
         GameObject canvas = GameObject.Find("Canvas");
-        CanvasEdit canvas_edit = (CanvasEdit)canvas.GetComponent<CanvasEdit>();
+        CanvasEdit canvas_edit = canvas.GetComponent<CanvasEdit>();
         canvas_edit.editmode_set(mode);
     }
 
@@ -341,7 +341,7 @@ public class Edit : MonoBehaviour, InputGesture
 
             //移動タイプ
             GameObject canvas = GameObject.Find("Canvas");
-            CanvasEdit canvas_edit = (CanvasEdit)canvas.GetComponent<CanvasEdit>();
+            CanvasEdit canvas_edit = canvas.GetComponent<CanvasEdit>();
             canvas_edit.editcammode_set(cam_move_type);
             //カメラにタイプをセットする
             editcam_set(rail_cam_current);
@@ -422,7 +422,7 @@ public class Edit : MonoBehaviour, InputGesture
     {
         rail_cam_current = pos;
         GameObject canvas = GameObject.Find("Canvas");
-        CanvasEdit canvas_edit = (CanvasEdit)canvas.GetComponent<CanvasEdit>();
+        CanvasEdit canvas_edit = canvas.GetComponent<CanvasEdit>();
         canvas_edit.editcam_set(pos);
     }
 

@@ -24,7 +24,7 @@ public class CanvasEdit : MonoBehaviour
 	private void Awake()
 	{
 		GameObject t = GameObject.Find("Script");
-		this.script_edit = (Edit)t.GetComponent<Edit>();
+		this.script_edit = t.GetComponent<Edit>();
 
 		_canvas = GetComponent<Canvas>();
 		var slider = search("Slider").GetComponent<Slider>();
@@ -204,7 +204,7 @@ public class CanvasEditAdd : MonoBehaviour
 	private void Awake()
 	{
 		GameObject t = GameObject.Find("Script");
-		script_edit = (Edit)t.GetComponent<Edit>();
+		script_edit = t.GetComponent<Edit>();
 
 		_canvas = transform.Find("Panel").gameObject;
 		search("Button_Cancel").GetComponent<Button>().onClick.AddListener(() => { Close(); });
@@ -261,7 +261,7 @@ public class CanvasEditMenu : MonoBehaviour
 
 		GameObject t = GameObject.Find("Script");
 		if (t != null) {
-			script_edit = (Edit)t.GetComponent<Edit>();
+			script_edit = t.GetComponent<Edit>();
 		}
 
 		var btn = search("Button_Back").GetComponent<Button>();
@@ -349,7 +349,7 @@ public class CanvasEditParam : MonoBehaviour
 	private void Awake()
 	{
 		GameObject t = GameObject.Find("Script");
-		script_edit = (Edit)t.GetComponent<Edit>();
+		script_edit = t.GetComponent<Edit>();
 
 		_canvas = transform.Find("Panel").gameObject;
 		search("Button_Decide").GetComponent<Button>().onClick.AddListener(() => {
@@ -418,7 +418,7 @@ public class CanvasEditParamCurve : MonoBehaviour
 	private void Awake()
 	{
 		GameObject t = GameObject.Find("Script");
-		script_edit = (Edit)t.GetComponent<Edit>();
+		script_edit = t.GetComponent<Edit>();
 
 		_canvas = transform.Find("Panel").gameObject;
 		search("Button_Decide").GetComponent<Button>().onClick.AddListener(() => {
@@ -533,7 +533,7 @@ public class CanvasEditParamElevator : MonoBehaviour
 	private void Awake()
 	{
 		GameObject t = GameObject.Find("Script");
-		script_edit = (Edit)t.GetComponent<Edit>();
+		script_edit = t.GetComponent<Edit>();
 
 		_canvas = transform.Find("Panel").gameObject;
 		search("Button_Decide").GetComponent<Button>().onClick.AddListener(() => {
@@ -605,7 +605,7 @@ public class CanvasEditParamEnterElevator : MonoBehaviour
 	private void Awake()
 	{
 		GameObject t = GameObject.Find("Script");
-		script_edit = (Edit)t.GetComponent<Edit>();
+		script_edit = t.GetComponent<Edit>();
 
 		_canvas = transform.Find("Panel").gameObject;
 		search("Button_Decide").GetComponent<Button>().onClick.AddListener(() => {
